@@ -1,0 +1,7 @@
+using System.Configuration;
+using Xunit;
+public class PageTests
+{
+    [Fact]
+    public void Config() { Assert.Equal("Ixlelin", ConfigurationManager.AppSettings["DbName"]); }
+}
