@@ -131,6 +131,8 @@ namespace Ixlelin.Framework
 
     public static class ZZGeneral
     {
+        private static readonly string _DbName = ConfigurationManager.AppSettings["DbName"] ?? "";
+
         /// <summary>The current request's value of name (query or form), or "".</summary>
         public static string XRequest(string name)
         {
@@ -140,7 +142,7 @@ namespace Ixlelin.Framework
 
         public static string DbName()
         {
-            return ConfigurationManager.AppSettings["DbName"] ?? "";
+            return _DbName;
         }
 
         public static string Base64Encoder(string text)

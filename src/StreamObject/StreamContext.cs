@@ -33,12 +33,13 @@ namespace Dot.StreamObject
     /// <summary>One connection to the database named in Web.config; Writeable = true works in a transaction.</summary>
     public class StreamContext
     {
+        private static readonly ConnectionStringSettingsCollection _ConnectionStrings = ConfigurationManager.ConnectionStrings;
         private SqliteConnection _Connection;
         private SqliteTransaction _Transaction;
 
         public StreamContext(string dbName)
         {
-            ConnectionStringSettings _Setting = ConfigurationManager.ConnectionStrings[dbName];
+            ConnectionStringSettings _Setting = _ConnectionStrings[dbName];
             _Connection = new SqliteConnection(_Setting != null ? _Setting.ConnectionString : "Data Source=" + dbName);
             _Connection.Open();
             Command("PRAGMA busy_timeout = 5000").ExecuteNonQuery();

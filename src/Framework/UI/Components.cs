@@ -264,20 +264,20 @@ namespace Ixlelin.Framework.UI
             foreach (AComponent _Object in Objects.OrderBy(o => o.Index))
             {
                 if (_Depends.Any(d => d["DEPEND_NAME"] == _Object.Name))
-                    _Object.OnChangeEvents = "RefreshData(''," + HttpUtility.JavaScriptStringEncode(viewStatus, true) + "," + HttpUtility.JavaScriptStringEncode(_Object.Name, true) + ");";
+                    _Object.OnChangeEvents = Html.Call("RefreshData", "", viewStatus, _Object.Name) + ";";
                 WebTextBox _TextBox = _Object as WebTextBox;
                 if (_TextBox != null && _TextBox.Browser != null && _TextBox.Editable(viewStatus))
                     _TextBox.BrowserValues = BrowserValues(trans, _TextBox.Browser.UGET_CODE);
                 if (_Object.Hidden || _Object is WebHideBox)
-                {
-                    _Object.Render(writer, viewStatus);
                     continue;
-                }
                 writer.Write("<tr><th>" + Html.Text(_Object.Caption) + (_Object.Compulsory ? " *" : "") + "</th><td>");
                 _Object.Render(writer, viewStatus);
                 writer.Write("</td></tr>\n");
             }
-            writer.Write("</table>\n<table class=\"profile\">\n");
+            writer.Write("</table>\n");
+            foreach (AComponent _Object in Objects.Where(o => o.Hidden || o is WebHideBox))
+                _Object.Render(writer, viewStatus);
+            writer.Write("\n<table class=\"profile\">\n");
             foreach (AComponent _Auth in _Auths)
             {
                 writer.Write("<tr><th>" + Html.Text(_Auth.Caption) + "</th><td>");

@@ -79,8 +79,13 @@ namespace Ixlelin.Framework.UI
             _Clauses.Add(q => q.AddXWhereClause(kind, column, value));
         }
 
+        /// <summary>Reads the page's rows, for a user with the ACCESS right to UID_CODE.</summary>
         public void Process()
         {
+            ZZDocsPermission _DocsPermission = new ZZDocsPermission();
+            _DocsPermission.Trans = Trans;
+            if (!_DocsPermission.AccessRight(UID_CODE, XLiveManagement.getInstance()[ZZGeneral.XRequest("ZZLiveBlock")].getValue("LOGON_ID"), "ACCESS"))
+                return;
             ZZSQLStatement _Statement = new ZZSQLStatement();
             _Statement.Trans = Trans;
             _Statement.UID_CODE = UID_CODE;
@@ -101,7 +106,7 @@ namespace Ixlelin.Framework.UI
             for (; !_QueryRows.EOF && _Rows.Count < PageSize; _QueryRows.MoveNext())
             {
                 object[] _Values = _Mappings.Select((m, i) => _QueryRows[i]).ToArray();
-                string _PK = string.Join("|", _Mappings.Where((m, i) => _Keys[i]).Select(m => ZZGeneral.Base64Encoder(m.ColumnName + "=" + _Values[_Mappings.IndexOf(m)])));
+                string _PK = string.Join("|", _Mappings.Select((m, i) => _Keys[i] ? ZZGeneral.Base64Encoder(m.ColumnName + "=" + _Values[i]) : null).Where(k => k != null));
                 _Rows.Add(new KeyValuePair<string, object[]>(_PK, _Values));
             }
             _NextPage = !_QueryRows.EOF;

@@ -20,11 +20,16 @@ namespace Ixlelin.Framework.UI
             return HttpUtility.HtmlEncode(text ?? "");
         }
 
+        /// <summary>A call of the page's script function, its arguments as JavaScript strings.</summary>
+        public static string Call(string function, params string[] values)
+        {
+            return function + "(" + string.Join(",", values.Select(v => "'" + HttpUtility.JavaScriptStringEncode(v) + "'")) + ")";
+        }
+
         /// <summary>A submit button whose onclick sets the event fields.</summary>
         public static string Button(string caption, string args, string status, string opts)
         {
-            return "<button type=\"submit\"" + Attr("onclick", "ZZEvent(" + HttpUtility.JavaScriptStringEncode(args, true) + ","
-                + HttpUtility.JavaScriptStringEncode(status, true) + "," + HttpUtility.JavaScriptStringEncode(opts, true) + ")") + ">" + Text(caption) + "</button>";
+            return "<button type=\"submit\"" + Attr("onclick", Call("ZZEvent", args, status, opts)) + ">" + Text(caption) + "</button>";
         }
 
         public static string Hidden(string name, string value)

@@ -526,6 +526,7 @@ namespace Ixlelin.UserPanel
             objCondition.Equals("PN_NET_CODE", _Entity.PN_NET_CODE);
             objCondition.Equals("PN_P_CODE", _Entity.PN_P_CODE);
             // 新增檢查修改與刪除權限。
+            _DataPermission.TABLE_NAME = "PNPCDTM";
             _DataPermission.UpdateCondition(objCondition);
             EntityObject _EntityObject = Trans.RetrieveEntity(objRetrieveEntity);
             if (_EntityObject != null)
