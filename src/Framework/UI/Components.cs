@@ -56,7 +56,7 @@ namespace Ixlelin.Framework.UI
 
         public bool Editable(string viewStatus)
         {
-            return STATUS_CODE.Split(',').Contains(viewStatus);
+            return Html.InStatus(STATUS_CODE, viewStatus);
         }
 
         public virtual void Render(HtmlTextWriter writer, string viewStatus)

@@ -115,7 +115,7 @@ namespace Ixlelin.Framework.UI
 
         public void Render(HtmlTextWriter writer, string viewStatus, ZZCaptions captions)
         {
-            if (!IsRender || !STATUS_CODE.Split(',').Contains(viewStatus))
+            if (!IsRender || !Html.InStatus(STATUS_CODE, viewStatus))
                 return;
             writer.Write("<table class=\"grid\"><tr><th></th>" + string.Concat(_Mappings.Select(m => "<th>" + Html.Text(captions.Caption(UID_CODE, "lbl_" + m.ColumnName)) + "</th>")) + "</tr>\n");
             foreach (KeyValuePair<string, object[]> _Row in _Rows)

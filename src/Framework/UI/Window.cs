@@ -32,6 +32,12 @@ namespace Ixlelin.Framework.UI
             return "<button type=\"submit\"" + Attr("onclick", Call("ZZEvent", args, status, opts)) + ">" + Text(caption) + "</button>";
         }
 
+        /// <summary>Whether the comma-separated status codes list the view status.</summary>
+        public static bool InStatus(string statusCodes, string viewStatus)
+        {
+            return statusCodes.Split(',').Contains(viewStatus);
+        }
+
         public static string Hidden(string name, string value)
         {
             return "<input type=\"hidden\"" + Attr("name", name) + Attr("value", value) + ">";
@@ -118,7 +124,7 @@ namespace Ixlelin.Framework.UI
         public void Render(HtmlTextWriter writer, string viewStatus)
         {
             writer.Write("<div class=\"toolbar\">");
-            foreach (VContexts _Button in Buttons.Where(b => b["STATUS_CODE"].Split(',').Contains(viewStatus)))
+            foreach (VContexts _Button in Buttons.Where(b => Html.InStatus(b["STATUS_CODE"], viewStatus)))
                 writer.Write(Html.Button(_Button["CAPTION"], _Button["EVENT_ARGS"], _Button["EVENT_STATUS"], ""));
             writer.Write("</div>");
         }
