@@ -121,12 +121,13 @@ public abstract class Page : IDisposable
         return HttpUtility.HtmlDecode(Regex.Match(html, "<span id=\"" + id + "\">([^<]*)</span>").Groups[1].Value);
     }
 
-    /// <summary>The model on its own context, for the user logonId.</summary>
+    /// <summary>The model on its own context, for the user logonId and its live block.</summary>
     protected static UID02212BM Model(string logonId)
     {
         UID02212BM _Model = new UID02212BM();
         _Model.Trans = new StreamContext(ZZGeneral.DbName());
         _Model.ZZLOGON_ID = logonId;
+        _Model.ZZLiveBlock = "LB-" + logonId;
         _Model.Initialize();
         return _Model;
     }

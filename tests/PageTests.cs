@@ -21,7 +21,7 @@ public class PageTests : Page
         Assert.Contains("<th>P code *</th>", _Html);
         Assert.Contains(">Next</button>", _Html);
         Assert.Contains("name=\"Txt_Quick_Search\"", _Html);
-        Assert.Equal(4, Rows(_Html));
+        Assert.Equal(3, Rows(_Html));
         Assert.Empty(Errors(_Html));
     }
 
@@ -144,6 +144,7 @@ public class PageTests : Page
     {
         Assert.Equal("P003", Value(Click(Open("LB-MANAGER", "N01"), "Last"), P));
         Assert.Equal("P004", Value(Click(Open("LB-CLERK", "N01"), "Last"), P));
+        Assert.Equal(new[] { false, true }, new[] { "LB-MANAGER", "LB-CLERK" }.Select(b => Open(b, "N01").Contains("<td>P004</td>")));
         UID02212BE _Entity = new UID02212BE { PN_NET_CODE = "N01", PN_P_CODE = "P004", PN_P_NAME01 = "x", PN_P_CLASS = "TANK" };
         Assert.Equal(new[] { "PN_P_CODE DataNotFd" }, Codes(Model("MANAGER").Update(_Entity)));
     }
@@ -160,7 +161,7 @@ public class PageTests : Page
     public void GridPagesPastFifteenRows()
     {
         Sql("WITH RECURSIVE n(i) AS (SELECT 10 UNION ALL SELECT i + 1 FROM n WHERE i < 29) INSERT INTO PNPCDTM (PN_NET_CODE, PN_P_CODE, PN_P_NAME01, PN_P_CLASS) SELECT 'N01', 'P0' || i, 'Gen', 'GEN' FROM n");
-        string _Html = Open("LB-MANAGER", "N01");
+        string _Html = Open("LB-CLERK", "N01");
         Assert.Equal(15, Rows(_Html));
         _Html = Post(_Html, "", "", "", "Wxf_PAGE", "2");
         Assert.Equal(9, Rows(_Html));

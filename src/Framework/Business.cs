@@ -146,7 +146,7 @@ namespace Ixlelin.Framework.Business
     {
     }
 
-    /// <summary>Loads a stored query of ZZUSQL into oZZQLite.</summary>
+    /// <summary>Loads a stored query of ZZUSQL into oZZQLite, keeping its rows to the data permission of the live block's user.</summary>
     public class ZZSQLStatement : BLogic
     {
         public int Restrict { get; set; }
@@ -159,6 +159,16 @@ namespace Ixlelin.Framework.Business
             oZZQLite.Restrict = Restrict;
             foreach (VContexts _Row in Rows("SELECT TABLE_NAME, COLUMN_NAME FROM ZZUSQL WHERE USQL_CODE = @p0 ORDER BY ORDINAL", usqlCode))
                 oZZQLite.AttributeMappings.Add(new AttributeMapping { TableName = _Row["TABLE_NAME"], ColumnName = _Row["COLUMN_NAME"] });
+            ZZDataPermission _DataPermission = new ZZDataPermission();
+            _DataPermission.Trans = Trans;
+            _DataPermission.ZZLOGON_ID = Rows("SELECT LOGON_ID FROM ZZLIVE WHERE LIVE_BLOCK = @p0", ZZLiveBlock).Select(r => r["LOGON_ID"]).FirstOrDefault() ?? "";
+            foreach (string _Table in oZZQLite.AttributeMappings.Select(m => m.TableName).Distinct())
+            {
+                _DataPermission.TABLE_NAME = _Table;
+                _DataPermission.DataAccessRight();
+                for (int i = 1; i <= 6; i++)
+                    oZZQLite.AddSimpleWhereClause(_Table, "ZSECURITY_CODE" + i, _DataPermission.ACCESS_AUTH.getValue("SECURITY_CODE" + i));
+            }
         }
     }
 

@@ -291,6 +291,7 @@ namespace Ixlelin.Framework.UI
         {
             ZZSQLStatement _Statement = new ZZSQLStatement();
             _Statement.Trans = trans;
+            _Statement.ZZLiveBlock = ZZGeneral.XRequest("ZZLiveBlock");
             _Statement.Process(ugetCode);
             _Statement.oZZQLite.Make();
             QueryRows _Rows = new QueryRows(trans);

@@ -89,6 +89,7 @@ namespace Ixlelin.Framework.UI
             ZZSQLStatement _Statement = new ZZSQLStatement();
             _Statement.Trans = Trans;
             _Statement.UID_CODE = UID_CODE;
+            _Statement.ZZLiveBlock = ZZGeneral.XRequest("ZZLiveBlock");
             _Statement.Restrict = Page * PageSize + 1;
             _Statement.Process(USQL_CODE);
             _Clauses.ForEach(c => c(_Statement.oZZQLite));
