@@ -67,6 +67,8 @@ public class PageTests : Page
         Assert.Equal("PUMP", Value(_Html, "Txt_PNPCDTM_PN_P_CLASS"));
         Assert.Equal("North net", Value(_Html, "Txt_VARIABLE_PN_NET_NAME01"));
         Assert.Contains(">Save new</button>", _Html);
+        Sql("DROP TABLE ZZDEFAULT");
+        Assert.Single(Errors(Click(Open("LB-MANAGER", "N01"), "New")));
     }
 
     [Fact]
@@ -121,6 +123,10 @@ public class PageTests : Page
         Assert.Equal(1, _Wxf.Rows.Count);
         Assert.Equal("South pump", _Wxf.Rows[0]["PN_P_NAME01"]);
         Assert.Equal(ZZGeneral.Base64Encoder("PN_NET_CODE=N02") + "|" + ZZGeneral.Base64Encoder("PN_P_CODE=P001"), _Wxf.Rows[0]["PK_DATA"]);
+        Sql("INSERT INTO PNPCDTM (PN_NET_CODE, PN_P_CODE) SELECT 'N0' || p.rowid, n.rowid FROM PNPCDTM p, PNNCDTM n");
+        _Args = new XEventArgs();
+        _Args.Top = 20;
+        Assert.Equal(15, Model("CLERK").Search(_Args, new UID02212BE()).Wxf.Rows.Count);
     }
 
     [Fact]
@@ -146,7 +152,10 @@ public class PageTests : Page
         Assert.Equal("P004", Value(Click(Open("LB-CLERK", "N01"), "Last"), P));
         Assert.Equal(new[] { false, true }, new[] { "LB-MANAGER", "LB-CLERK" }.Select(b => Open(b, "N01").Contains("<td>P004</td>")));
         UID02212BE _Entity = new UID02212BE { PN_NET_CODE = "N01", PN_P_CODE = "P004", PN_P_NAME01 = "x", PN_P_CLASS = "TANK" };
-        Assert.Equal(new[] { "PN_P_CODE DataNotFd" }, Codes(Model("MANAGER").Update(_Entity)));
+        UID02212BM _Model = Model("MANAGER");
+        Assert.Equal(new[] { "PN_P_CODE DataNotFd" }, Codes(_Model.Update(_Entity)));
+        Assert.Equal("Unproven", _Model.Retrieves(new XEventArgs(), _Model.Verify(_Entity)).DATA_STATUS_CODE);
+        Assert.Equal(new[] { "PN_P_CODE DataNotFd", "PN_P_CODE DataNotFd" }, Codes(_Model.Delete(_Model.Verify(_Entity))));
     }
 
     [Fact]
@@ -155,6 +164,8 @@ public class PageTests : Page
         Sql("INSERT INTO ZZCDF VALUES ('UID02212B', 'COLOR', 'C', 10, 0, 'ADDNEW,UPDATE', 'Y', '', 'Colour', 104500)");
         string _Html = Click(Open("LB-MANAGER", "N01"), "Edit");
         Assert.Matches("P code \\*</th>.*\n<tr><th>Colour</th><td><input type=\"text\" name=\"Txt_CDF_COLOR\" value=\"\" maxlength=\"10\" data-status", _Html);
+        Sql("INSERT INTO ZZCDF VALUES ('UID02212B', 'OK', 'L', 1, 0, 'UPDATE', 'Y', '', 'Ok', 1); INSERT INTO ZZDEPEND VALUES ('UID02212B', '', 'Txt_CDF_OK')");
+        Assert.Matches("type=\"checkbox\" name=\"Txt_CDF_OK\"[^>]* onchange=\"RefreshData", Click(Open("LB-MANAGER", "N01"), "Edit"));
     }
 
     [Fact]
@@ -176,6 +187,9 @@ public class PageTests : Page
         Assert.Equal(new[] { "PN_P_CODE DataMiss", "PN_P_NAME01 DataMiss" }, Codes(Model("MANAGER").AddNew(new UID02212BE { PN_NET_CODE = "N01", PN_P_CLASS = "PUMP" })));
         Assert.Equal(new[] { "PN_NET_CODE DataNotFd" }, Codes(Model("MANAGER").AddNew(new UID02212BE { PN_NET_CODE = "NXX", PN_P_CODE = "P009", PN_P_NAME01 = "x", PN_P_CLASS = "PUMP" })));
         Assert.Equal(new[] { "PN_P_CODE DataExist" }, Codes(Model("MANAGER").AddNew(new UID02212BE { PN_NET_CODE = "N01", PN_P_CODE = " P001 ", PN_P_NAME01 = "x", PN_P_CLASS = "PUMP" })));
+        PNPCDTMEntity _Row = new PNPCDTMEntity { PN_NET_CODE = "N01", PN_P_CODE = "P009", Verified = true };
+        new StreamContext(ZZGeneral.DbName()).RetrieveEntity(_Row);
+        Assert.False(_Row.Verified);
     }
 
     [Fact]

@@ -114,6 +114,7 @@ namespace Dot.StreamObject
             foreach (PropertyInfo _Key in Keys(entity.GetType()))
                 _Condition.Equals(_Key.Name, _Key.GetValue(entity));
             EntityObject _Found = RetrieveEntity(_Criteria);
+            entity.Verified = false;
             if (_Found == null)
                 return;
             foreach (PropertyInfo _Column in Columns(entity.GetType()))

@@ -152,7 +152,8 @@ namespace Ixlelin.Framework.UI
                 base.Render(writer, viewStatus);
             else
                 writer.Write("<input type=\"checkbox\"" + Html.Attr("name", Name) + " value=\"Y\"" + (Text == "Y" ? " checked" : "")
-                    + (Editable(viewStatus) ? "" : " onclick=\"return false\"") + Html.Attr("data-status", STATUS_CODE) + ">");
+                    + (Editable(viewStatus) ? "" : " onclick=\"return false\"") + Html.Attr("data-status", STATUS_CODE)
+                    + (Editable(viewStatus) && OnChangeEvents != "" ? Html.Attr("onchange", OnChangeEvents) : "") + ">");
         }
     }
 

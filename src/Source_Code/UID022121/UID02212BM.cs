@@ -173,7 +173,7 @@ namespace Ixlelin.UserPanel
 
             QueryRows _QueryRows = new QueryRows(Trans);
             _QueryRows.CommandText = oZZQLite.SQLStatement;
-            _QueryRows.Top = 10;
+            _QueryRows.Top = objSQLStatement.Restrict;
             _QueryRows.Open();
             Wxf _Wxf = new Wxf();
             _Wxf.XDeclareStart();
@@ -320,6 +320,7 @@ namespace Ixlelin.UserPanel
                     break;
             }
             // 處理檢視權限。
+            _DataPermission.TABLE_NAME = "PNPCDTM";
             _DataPermission.AccessCondition(objCondition);
             if (!Util.IsNullOrEmpty(_Entity.PN_NET_CODE))
             {
@@ -616,6 +617,7 @@ namespace Ixlelin.UserPanel
             objCondition.Equals("PN_NET_CODE", _Entity.PN_NET_CODE);
             objCondition.Equals("PN_P_CODE", _Entity.PN_P_CODE);
             // 新增檢查修改與刪除權限。
+            _DataPermission.TABLE_NAME = "PNPCDTM";
             _DataPermission.DeleteCondition(objCondition);
             EntityObject _EntityObject = Trans.RetrieveEntity(objRetrieveEntity);
             if (_EntityObject != null)

@@ -455,6 +455,7 @@ namespace Ixlelin.UserPanel
             }
             catch (Exception oError)
             {
+                _UID02212BV.Exceptions.Add(new LogisticException("UID02212B", oError.Message, ""));
                 ZZTrace.Error(ZFILE_NAME, oError);
                 try
                 {
