@@ -304,9 +304,9 @@ namespace Ixlelin.UserPanel
             ZZTrace.Debug(ZFILE_NAME, oUID02212BE.PN_NET_CODE);
             ZZTrace.Debug(ZFILE_NAME, oUID02212BE.PN_P_CODE);
 
-            if ((cDefined_Code == "LOOKUP"))
+            if (cDefined_Code == "LOOKUP")
             {
-                if (((String)oUID02212BE.DATA_STATUS_CODE == "Verified"))
+                if (oUID02212BE.DATA_STATUS_CODE == "Verified")
                 {
                     _UID02212BV.Entity = oUID02212BE;
                     _UID02212BV.ZZVIEW_STATUS_CODE = _UID02212BV.ZZEventStatus;
@@ -320,7 +320,7 @@ namespace Ixlelin.UserPanel
 
                
 
-                if (((String)oUID02212BE.DATA_STATUS_CODE == "Verified"))
+                if (oUID02212BE.DATA_STATUS_CODE == "Verified")
                 {
                     _UID02212BV.Entity = oUID02212BE;
                     _UID02212BV.ZZVIEW_STATUS_CODE = _UID02212BV.ZZEventStatus;
@@ -337,7 +337,7 @@ namespace Ixlelin.UserPanel
         {
 
             UID02212BE oUID02212BE = _UID02212BM.Default(_UID02212BV.Entity);
-            if ((oUID02212BE.Exceptions.Count == 0))
+            if (oUID02212BE.Exceptions.Count == 0)
             {
                 base.Trans.Commit();
                 _UID02212BV.Entity = oUID02212BE;
@@ -359,7 +359,7 @@ namespace Ixlelin.UserPanel
             foreach (LogisticException oError in oUID02212BE.Exceptions)
                 ZZTrace.Debug(ZFILE_NAME, "...123456...Exceptions " + oError.Name + " - " + oError.Logistic + " - " + oError.Refx);
             ZZTrace.Debug(ZFILE_NAME, "...123456...Count " + oUID02212BE.Exceptions.Count);
-            if ((oUID02212BE.Exceptions.Count == 0))
+            if (oUID02212BE.Exceptions.Count == 0)
             {
                 base.Trans.Commit();
                 _UID02212BV.Entity = oUID02212BE;
@@ -379,7 +379,7 @@ namespace Ixlelin.UserPanel
             foreach (LogisticException oError in oUID02212BE.Exceptions)
                 ZZTrace.Debug(ZFILE_NAME, "...123456...Exceptions " + oError.Name + " - " + oError.Logistic + " - " + oError.Refx);
             ZZTrace.Debug(ZFILE_NAME, "...123456...Count " + oUID02212BE.Exceptions.Count);
-            if ((oUID02212BE.Exceptions.Count == 0))
+            if (oUID02212BE.Exceptions.Count == 0)
             {
                 base.Trans.Commit();
                 _UID02212BV.Entity = oUID02212BE;
@@ -395,7 +395,7 @@ namespace Ixlelin.UserPanel
         {
 
             UID02212BE oUID02212BE = _UID02212BM.Delete(_UID02212BV.Entity);
-            if ((oUID02212BE.Exceptions.Count == 0))
+            if (oUID02212BE.Exceptions.Count == 0)
             {
                 base.Trans.Commit();
                 OnRetrieve("NEXT");
@@ -415,7 +415,7 @@ namespace Ixlelin.UserPanel
             _XEventArgs.STATUS_CODE = _UID02212BV.ZZVIEW_STATUS_CODE;
             _XEventArgs.Sender = "UID02212B";
             UID02212BE oUID02212BE = _UID02212BM.UserDefine(_XEventArgs, _UID02212BV.Entity);
-            if ((oUID02212BE.Exceptions.Count == 0))
+            if (oUID02212BE.Exceptions.Count == 0)
             {
                 _UID02212BV.Entity = oUID02212BE;
                 _UID02212BV.ZZVIEW_STATUS_CODE = _UID02212BV.ZZEventStatus;
