@@ -473,8 +473,6 @@ _DbName = ""
             objPNPCDTM_XUID_CODE.Caption = _Captions.Caption(UID_CODE, "lbl_XUID_CODE");
             objPNPCDTM_XUID_CODE.Text = "UID02212B";
             oXForm.AuthObject(objPNPCDTM_XUID_CODE);
-
-            string ZZUID_CODE = _Captions.Caption(UID_CODE, "lbl_XUID_CODE");
             #endregion
 
             objXDepend.Process();

@@ -477,7 +477,6 @@ namespace Ixlelin.UserPanel
         {
             _UID02212BV.OnInit(objHttpContext);
             base.DbName = _UID02212BV.DbName;
-            base.DbName = _UID02212BV.DbName;
             base.ZZEventArgs = _UID02212BV.ZZEventArgs;
             base.ZZVIEW_STATUS_CODE = _UID02212BV.ZZVIEW_STATUS_CODE;
             _UID02212BM.ZZLOGON_ID = _UID02212BV.ZZLOGON_ID;

@@ -22,7 +22,7 @@ namespace Ixlelin.UserPanel
         private ZZDataPermission _DataPermission = new ZZDataPermission();
         private ZZDocsPermission _DocsPermission = new ZZDocsPermission();
         private ZZSetting _Setting = new ZZSetting();
-        private Ixlelin.Framework.Util.XConvert _Convert = new Ixlelin.Framework.Util.XConvert();
+        private XConvert _Convert = new XConvert();
 
         public UID02212BM()
         {
@@ -177,9 +177,8 @@ namespace Ixlelin.UserPanel
             _QueryRows.Open();
             Wxf _Wxf = new Wxf();
             _Wxf.XDeclareStart();
-            foreach (AttributeMapping _Mapping in oZZQLite.AttributeMappings)
+            foreach (AttributeMapping _AttributeMapping in oZZQLite.AttributeMappings)
             {
-                AttributeMapping _AttributeMapping = _Mapping;
                 _Wxf.XDeclare(_AttributeMapping);
             }
             _Wxf.XDeclareFinal();
@@ -191,9 +190,8 @@ namespace Ixlelin.UserPanel
                 _PK = "";
                 _Wxf.AddNew();
                 int _Index = 0;
-                foreach (AttributeMapping _Mapping in oZZQLite.AttributeMappings)
+                foreach (AttributeMapping _AttributeMapping in oZZQLite.AttributeMappings)
                 {
-                    AttributeMapping _AttributeMapping = _Mapping;
                     object _Value = _QueryRows[_Index];
                     _Wxf[_AttributeMapping.Name] = _Value;
                     oZZCOLUMN.getDefault(_AttributeMapping.TableName, _AttributeMapping.ColumnName);
