@@ -447,9 +447,9 @@ namespace Ixlelin.UserPanel
                 {
                     base.Trans.RollBack();
                 }
-                catch (Exception oLogger)
+                catch (Exception oRollBackError)
                 {
-                    ZZTrace.Error(ZFILE_NAME, oLogger);
+                    ZZTrace.Error(ZFILE_NAME, oRollBackError);
                 }
 
             }

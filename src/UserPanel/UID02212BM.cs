@@ -637,7 +637,7 @@ namespace Ixlelin.UserPanel
             return _Entity;
         }
 
-        public UID02212BE UserDefine(XEventArgs cMethod, UID02212BE _Entity)
+        public UID02212BE UserDefine(XEventArgs objEventArgs, UID02212BE _Entity)
         {
             return _Entity;
         }
