@@ -263,10 +263,7 @@ namespace Ixlelin.Framework.Business
             Rows.Add(_Row);
         }
     }
-}
 
-namespace Ixlelin.Framework.Business
-{
     public class XOption : BLogic
     {
     }
